@@ -571,7 +571,7 @@ namespace WME
 				// from being listed.
 				searchExtension = "-?.html";
 				existingExtension = ".html";
-				string outDirTmp = outDir + "\\";
+				string outDirTmp = outDir + Path.DirectorySeparatorChar;
 				// Indexes and cleanup run only when the last encode attempt of this pass
 				// succeeded.
 				if(filesProcessed)
@@ -768,10 +768,10 @@ namespace WME
 				encoderPath = (string) regkey.GetValue("EncoderDir", @"C:\Program Files\Windows Media Components\Encoder\WMCmd.vbs");
 				videoredoPath = (string) regkey.GetValue("VideoReDoDir", @"C:\Program Files\VideoReDo\vp.vbs");
 			}
-			// Only the folder of the configured script path is kept, with its trailing backslash.
+			// Only the folder of the configured script path is kept, with its trailing separator.
 			// "C:\Enc\WMCmd.vbs" becomes "C:\Enc\", and callers append file names such as
 			// "tvshows.prx" and the page templates to it.
-			encoderPath = encoderPath.Remove(encoderPath.LastIndexOf(@"\")+1, encoderPath.Length - (encoderPath.LastIndexOf(@"\")+1));
+			encoderPath = encoderPath.Remove(encoderPath.LastIndexOf(Path.DirectorySeparatorChar)+1, encoderPath.Length - (encoderPath.LastIndexOf(Path.DirectorySeparatorChar)+1));
 		}
 		private void GetXmlData(ref string showTitle, ref string Episode, string directory, string filename)
 		{
@@ -1064,10 +1064,10 @@ namespace WME
 					foreach(string subdir in dirs)
 					{
 						pureFileName = subdir.Remove((subdir.Length-existingExtension.Length), existingExtension.Length);
-						// fileName keeps the leading backslash, so it can be joined directly to
+						// fileName keeps the leading separator, so it can be joined directly to
 						// xmlDir. "L:\Show\Show-Ep-1.html" gives "\Show-Ep-1".
-						fileName = pureFileName.Remove(0,pureFileName.LastIndexOf(@"\"));
-						idirtmp = subdir.Remove(subdir.LastIndexOf(@"\"),(subdir.Length-subdir.LastIndexOf(@"\")));
+						fileName = pureFileName.Remove(0,pureFileName.LastIndexOf(Path.DirectorySeparatorChar));
+						idirtmp = subdir.Remove(subdir.LastIndexOf(Path.DirectorySeparatorChar),(subdir.Length-subdir.LastIndexOf(Path.DirectorySeparatorChar)));
 						if(File.Exists(xmlDir+fileName+".mpg.xml"))
 						{
 							GetXmlData(ref dirName, ref showName, xmlDir, fileName);
@@ -1141,7 +1141,7 @@ namespace WME
 						foreach(string subdir in dirs)
 						{
 							pureFileName = subdir.Remove((subdir.Length-existingExtension.Length), existingExtension.Length);
-							fileName = pureFileName.Remove(0,pureFileName.LastIndexOf(@"\"));
+							fileName = pureFileName.Remove(0,pureFileName.LastIndexOf(Path.DirectorySeparatorChar));
 							// This is the folder part of the page path. It is checked for
 							// "_vti_cnf" so that pages inside such folders are not listed.
 							dirtmp = pureFileName.Remove((pureFileName.Length-fileName.Length), fileName.Length);
@@ -1324,11 +1324,11 @@ namespace WME
 				filePath = filePath.Remove(0, (inDir.Length+1));
 				foreach(string file in filesInOut)
 				{
-					// The output file's name is taken after its last backslash, with its extension
+					// The output file's name is taken after its last separator, with its extension
 					// removed. It is compared case-insensitively over filePath's length, so an
 					// output name that starts with filePath counts as a match.
 					pos = String.Compare(filePath,0,
-						file.Remove(file.Length-(oFile.Length+1), oFile.Length+1), file.LastIndexOf(@"\")+1, filePath.Length, true);
+						file.Remove(file.Length-(oFile.Length+1), oFile.Length+1), file.LastIndexOf(Path.DirectorySeparatorChar)+1, filePath.Length, true);
 					if(pos == 0)
 						alreadyExists = true;
 				}
@@ -1387,7 +1387,7 @@ namespace WME
 				GenHtml(ref FileNames, dir, searchExtension, existingExtension, dir, odir, xmlDir, todayDate, odir2, desktop);
 				searchExtension = "-?.html";
 				existingExtension = ".html";
-				outDir = odir + "\\";
+				outDir = odir + Path.DirectorySeparatorChar;
 				GenIndex(ref trash2, ref FileNames, outDir, searchExtension, desktop, dir, existingExtension, odir, xmlDir);
 				genShowsIndex(ref trash2, ref FileNames, odir, desktop, xmlDir);
 				AppendTextBox("Done adding wmv files found in " + dir);
