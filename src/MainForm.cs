@@ -74,7 +74,9 @@ namespace WME
 			{
 				AppendTextBox("Running in Auto Run mode...");
 				Thread r = new Thread(new ThreadStart(this.RunProgram));
-				r.Start();
+				// The pass starts once the window is shown, so that its writes to the text box do
+				// not race the making of the window.
+				this.Shown += delegate { r.Start(); };
 			}
 		}
 
@@ -1332,7 +1334,6 @@ namespace WME
 					if(pos == 0)
 						alreadyExists = true;
 				}
-				filesInOut.Clear();
 				if(alreadyExists)
 				{
 					File.Delete(filename);
