@@ -791,6 +791,13 @@ namespace WME
 		}
 		public void AppendTextBox(string text)
 		{
+			// A pass runs on its own thread: its lines are handed to the window's thread, the only
+			// one that may write to the box.
+			if(editFiles.InvokeRequired)
+			{
+				editFiles.Invoke(new MethodInvoker(delegate { AppendTextBox(text); }));
+				return;
+			}
 			editFiles.Text = editFiles.Text + text + System.Environment.NewLine;
 			editFiles.SelectionStart = editFiles.Text.Length;
 			editFiles.ScrollToCaret();

@@ -35,17 +35,18 @@ namespace WME
             this.txt_Help.Multiline = true;
             this.txt_Help.Name = "txt_Help";
             this.txt_Help.ReadOnly = true;
-            this.txt_Help.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.txt_Help.Size = new System.Drawing.Size(456, 312);
+            this.txt_Help.Size = new System.Drawing.Size(456, 400);
             this.txt_Help.TabIndex = 0;
             this.txt_Help.Text = String.Join(Environment.NewLine, new string[] {
                 "Setting up (menu Setup, then Save Settings):",
-                "- Input Directory: the recordings (.mpg) and their .Vprj files. Input Directory 2 and 3 are optional.",
+                "- Input Directory: the recordings (.mpg) and their .Vprj files.",
+                "- Input Directory 2 and 3 (optional): more folders of recordings.",
                 "- Job Folder (Trigger): the .mpg.xml job files.",
                 "- Log File Location: the folder of wmelog.txt, the list of recordings already encoded.",
                 "- Output Directory: where the encoded files are filed, with their web pages and indexes.",
                 "- Output File Extension: wmv. Optional 2nd Output Folder: gets a copy of each file.",
-                "- WME Location: the encoder's wmcmd.vbs. Its folder also holds the profile tvshows.prx and the page templates embedS.txt, TVIndexS.txt and indexS.txt.",
+                "- WME Location: the encoder's wmcmd.vbs. Its folder also holds the profile tvshows.prx",
+                "  and the page templates embedS.txt, TVIndexS.txt and indexS.txt.",
                 "- VideoReDo Location: vp.vbs, the trimming script.",
                 "",
                 "Triggers: a recording Name.mpg is encoded once a trigger file names it:",
@@ -67,14 +68,14 @@ namespace WME
                 "index.html of each show and shows_index.html are written anew.",
                 "Tools > Add WMV(s) to Webpage files the finished files of a folder you choose.",
                 "Minimizing hides the window; double-click the tray icon to bring it back."});
-            this.btn_Close.Location = new System.Drawing.Point(192, 328);
+            this.btn_Close.Location = new System.Drawing.Point(192, 416);
             this.btn_Close.Name = "btn_Close";
             this.btn_Close.Size = new System.Drawing.Size(88, 24);
             this.btn_Close.TabIndex = 1;
             this.btn_Close.Text = "Close";
             this.btn_Close.Click += new System.EventHandler(this.btn_Close_Click);
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-            this.ClientSize = new System.Drawing.Size(472, 362);
+            this.ClientSize = new System.Drawing.Size(472, 450);
             this.Controls.Add(this.txt_Help);
             this.Controls.Add(this.btn_Close);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;

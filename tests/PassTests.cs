@@ -202,13 +202,10 @@ namespace WME.Tests
             {
                 Ui.Save("autoStart", "True");
                 folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
-                using (MainForm form = new MainForm())
+                using (MainForm form = Ui.Start())
                 {
-                    Ui.Pass pass = Ui.Watch(form);
-                    form.Show();
-                    Ui.WaitFor(() => pass.Thread != null && !pass.Thread.IsAlive);
-                    Assert.StartsWith("Running in Auto Run mode...", pass.Shown);
-                    Assert.EndsWith(": Done!", pass.Shown.TrimEnd());
+                    Assert.StartsWith("Running in Auto Run mode...", Ui.Shown(form));
+                    Ui.WaitFor(() => Ui.Shown(form).Contains("Done!"));
                 }
                 Assert.True(File.Exists(Path.Combine(folders.Out, "Alpha", "Alpha-Pilot-1.wmv")));
             }
@@ -220,11 +217,19 @@ namespace WME.Tests
             using (Folders folders = new Folders())
             {
                 Ui.Save("endClose", "True", "endCloseEnable", "True");
-                folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
-                MainForm form = Ui.Start();
-                Ui.Get<Button>(form, "btnStart").PerformClick();
-                Ui.WaitFor(() => form.IsDisposed);
-                Assert.True(File.Exists(Path.Combine(folders.Out, "Alpha", "Alpha-Pilot-1.wmv")));
+                // Enough lines that the box scrolls while the pass writes to it from its thread.
+                foreach (string name in new[] { "Alpha-Pilot-1", "Beta-Finale-2", "Gamma-Return-3", "Delta-Dawn-4", "Eps-Last-5", "Zeta-End-6" })
+                    folders.Record(folders.In, name, ".Vprj");
+                MainForm form = new MainForm();
+                form.Shown += (sender, e) => Ui.Get<Button>(form, "btnStart").PerformClick();
+                System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer();
+                guard.Interval = 60000;
+                guard.Tick += (sender, e) => form.Dispose();
+                guard.Start();
+                // As Main runs it: the window's loop ends when the pass closes the window.
+                Application.Run(form);
+                guard.Dispose();
+                Assert.True(File.Exists(Path.Combine(folders.Out, "shows_index.html")));
             }
         }
 
@@ -235,19 +240,23 @@ namespace WME.Tests
             using (MainForm form = Ui.Start())
             {
                 folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
-                Ui.Pass pass = Ui.Watch(form);
+                // The pass unticks the invalid 3rd input folder from its own thread: so the test
+                // learns which thread to end once the pass waits out the code's five minutes.
+                Ui.Save("inDir3", Path.Combine(folders.Root, "missing"));
+                Thread pass = null;
+                Option(form, "use3rdInDir").Checked = true;
+                Option(form, "use3rdInDir").CheckedChanged += (sender, e) => pass = Thread.CurrentThread;
                 Button start = Ui.Get<Button>(form, "btnStart");
                 Option(form, "useTimer").Checked = true;
                 start.PerformClick();
                 Assert.Equal("Stop", start.Text);
-                Ui.WaitFor(() => pass.Shown.Contains("Loop completed...waiting 5 minutes"));
+                Ui.WaitFor(() => Ui.Shown(form).Contains("Loop completed...waiting 5 minutes"));
                 Assert.True(File.Exists(Path.Combine(folders.Out, "Alpha", "Alpha-Pilot-1.wmv")));
                 start.PerformClick();
                 Assert.Equal("Start", start.Text);
                 Assert.EndsWith(": Done!", Ui.Shown(form).TrimEnd());
-                // The pass now sleeps out the code's five minutes: end it here, not in the test host.
-                pass.Thread.Abort();
-                pass.Thread.Join();
+                pass.Abort();
+                pass.Join();
             }
         }
     }

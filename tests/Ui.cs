@@ -49,33 +49,6 @@ namespace WME.Tests
             return form;
         }
 
-        /// <summary>What a pass running on its own thread writes: the thread, and the box's text.</summary>
-        public sealed class Pass
-        {
-            public Thread Thread;
-            public string Shown = "";
-        }
-
-        /// <summary>
-        /// Follows the pass that writes to the text box from another thread, so that the test
-        /// reads the box only from that thread while the pass runs.
-        /// </summary>
-        public static Pass Watch(Form form)
-        {
-            Pass pass = new Pass();
-            Thread window = Thread.CurrentThread;
-            TextBox box = Get<TextBox>(form, "editFiles");
-            box.TextChanged += (sender, e) =>
-            {
-                if (Thread.CurrentThread != window)
-                {
-                    pass.Thread = Thread.CurrentThread;
-                    pass.Shown = box.Text;
-                }
-            };
-            return pass;
-        }
-
         public static T Get<T>(Control form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
