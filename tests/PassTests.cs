@@ -73,7 +73,7 @@ namespace WME.Tests
             {
                 // The recorder writes the metadata beside the recording, and a copy into the job folder.
                 string airing = "<?xml version=\"1.0\"?><Airing><Title>Alpha's Show</Title><Episode>The Pilot</Episode></Airing>";
-                folders.Record(folders.In, "Alpha-Pilot-1", ".mpg.xml");
+                folders.Record(folders.In, "Alpha-Pilot-1");
                 File.WriteAllText(Path.Combine(folders.In, "Alpha-Pilot-1.mpg.xml"), airing);
                 File.WriteAllText(Path.Combine(folders.Jobs, "Alpha-Pilot-1.mpg.xml"), airing);
                 folders.Record(folders.In, "Beta-Finale-2");
