@@ -184,7 +184,7 @@ namespace WME.Tests
                 File.WriteAllText(Path.Combine(chosen, "Alpha-Pilot-1.wmv"), "video");
                 using (MainForm form = Ui.Start())
                 {
-                    StartTests.AnswerFolder(form, chosen);
+                    Ui.AnswerFolder(form, chosen);
                     Ui.Menu(form, "Tools", "Add WMV(s) to Webpage");
                     Assert.Contains("Done adding wmv files found in " + chosen, Ui.Shown(form));
                 }

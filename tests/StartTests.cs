@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -13,15 +12,6 @@ namespace WME.Tests
     /// </summary>
     public class StartTests
     {
-        /// <summary>Answers the folder dialog of a form's private field with the given folder.</summary>
-        internal static void AnswerFolder(Form owner, string folder)
-        {
-            FieldInfo field = owner.GetType().GetField("folderBrowserDialog1", BindingFlags.Instance | BindingFlags.NonPublic);
-            ((FolderBrowserDialog)field.GetValue(owner)).SelectedPath = folder;
-            Ui.WhenShown(f => f.GetType().Name == "DialogForm",
-                dialog => dialog.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick());
-        }
-
         [Fact]
         public void StartIsBlockedUntilSetupHasBeenSaved()
         {
@@ -54,7 +44,7 @@ namespace WME.Tests
                 {
                     defaults = string.Join("|", new[] { "inDir", "inDir2", "outDir", "logDir", "jobDir", "outExt", "EncoderDir", "VideoReDoDir" }
                         .Select(name => Ui.Get<TextBox>(setup, name).Text));
-                    AnswerFolder(setup, chosen);
+                    Ui.AnswerFolder(setup, chosen);
                     Ui.Get<Button>(setup, "btn_OutDir").PerformClick();
                     Ui.Get<TextBox>(setup, "outExt").Text = "asf";
                     Ui.Get<Button>(setup, "btn_SaveSettings").PerformClick();

@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Reflection;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -90,6 +90,15 @@ namespace WME.Tests
                 answer(form);
             };
             Application.Idle += idle;
+        }
+
+        /// <summary>Answers the folder dialog of a form's private field with the given folder.</summary>
+        public static void AnswerFolder(Form owner, string folder)
+        {
+            FieldInfo field = owner.GetType().GetField("folderBrowserDialog1", BindingFlags.Instance | BindingFlags.NonPublic);
+            ((FolderBrowserDialog)field.GetValue(owner)).SelectedPath = folder;
+            WhenShown(f => f.GetType().Name == "DialogForm",
+                dialog => dialog.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick());
         }
 
         /// <summary>Keeps the window's messages moving until the condition holds.</summary>
