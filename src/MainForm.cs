@@ -503,17 +503,17 @@ namespace WME
 							searchExtension = ".Vprj";
 						}
 						processFiles(searchExtension, logDir, ref filesFound, inDir2, existingExtension, ref filesProcessed, inDirTmp);
+						if(useWeb.Checked && useWeb.Enabled)
+						{
+							searchExtension = ".mpg.wse";
+							inDirTmp = inDir2;
+							processFiles(searchExtension, logDir, ref filesFound, inDir2, existingExtension, ref filesProcessed, inDirTmp);
+						}
 					}
 					else
 					{
 						AppendTextBox(DateTime.Now +": Invalid input directory - input dir 2");
 						use2ndInDir.Checked = false;
-					}
-					if(useWeb.Checked && useWeb.Enabled)
-					{
-						searchExtension = ".mpg.wse";
-						inDirTmp = inDir2;
-						processFiles(searchExtension, logDir, ref filesFound, inDir2, existingExtension, ref filesProcessed, inDirTmp);
 					}
 				}
 				if(use3rdInDir.Checked)
@@ -531,17 +531,17 @@ namespace WME
 							searchExtension = ".Vprj";
 						}
 						processFiles(searchExtension, logDir, ref filesFound, inDir3, existingExtension, ref filesProcessed, inDirTmp);
+						if(useWeb.Checked && useWeb.Enabled)
+						{
+							searchExtension = ".mpg.wse";
+							inDirTmp = inDir3;
+							processFiles(searchExtension, logDir, ref filesFound, inDir3, existingExtension, ref filesProcessed, inDirTmp);
+						}
 					}
 					else
 					{
 						AppendTextBox(DateTime.Now + ": Invalid input directory - input dir 3");
 						use3rdInDir.Checked = false;
-					}
-					if(useWeb.Checked && useWeb.Enabled)
-					{
-						searchExtension = ".mpg.wse";
-						inDirTmp = inDir3;
-						processFiles(searchExtension, logDir, ref filesFound, inDir3, existingExtension, ref filesProcessed, inDirTmp);
 					}
 				}
 				// In the pattern "-?.wmv", the ? matches one character, so only output names

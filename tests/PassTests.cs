@@ -156,6 +156,29 @@ namespace WME.Tests
         }
 
         [Fact]
+        public void AnInvalidInputFolderWithWebTriggersStillFilesThePass()
+        {
+            using (Folders folders = new Folders())
+            {
+                Ui.Save("inDir2", Path.Combine(folders.Root, "missing"), "inDir3", Path.Combine(folders.Root, "missing"));
+                folders.Record(folders.In, "Scrubs-Day-1", ".mpg.wse");
+                using (MainForm form = Ui.Start())
+                {
+                    Option(form, "compressionTrigger").Checked = true;
+                    Option(form, "useWeb").Checked = true;
+                    Option(form, "use2ndInDir").Checked = true;
+                    Option(form, "use3rdInDir").Checked = true;
+                    form.RunProgram();
+                    Assert.Contains("Invalid input directory - input dir 2", Ui.Shown(form));
+                    Assert.False(Option(form, "use3rdInDir").Checked);
+                }
+                Assert.True(File.Exists(Path.Combine(folders.Out, "Scrubs", "Scrubs-Day-1.wmv")));
+                Assert.Contains("Scrubs - Day</a>", folders.Output("Scrubs", "index.html"));
+                Assert.Contains("<a href=\"Scrubs/index.html\">", folders.Output("shows_index.html"));
+            }
+        }
+
+        [Fact]
         public void WithoutAProfileNothingIsEncoded()
         {
             using (Folders folders = new Folders())
