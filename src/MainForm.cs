@@ -47,6 +47,8 @@ namespace WME
 		private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
 		private System.Windows.Forms.CheckBox use2ndInDir;
 		private System.Windows.Forms.CheckBox use3rdInDir;
+		// The thread of the pass that Start or Auto Run started last.
+		private Thread passThread;
 
 		public MainForm()
 		{
@@ -73,7 +75,10 @@ namespace WME
 			if(autoRun.Checked && autoRun.Enabled)
 			{
 				AppendTextBox("Running in Auto Run mode...");
-				Thread r = new Thread(new ThreadStart(this.RunProgram));
+				// In interval mode the pass loops until Stop, as when Start is pressed.
+				if(useTimer.Checked)
+					btnStart.Text = "Stop";
+				Thread r = passThread = new Thread(new ThreadStart(this.RunProgram));
 				// The pass starts once the window is shown, so that its writes to the text box do
 				// not race the making of the window.
 				this.Shown += delegate { r.Start(); };
@@ -418,12 +423,19 @@ namespace WME
 				else
 				{
 					btnStart.Text = "Stop";
-					Thread t = new Thread(new ThreadStart(this.RunProgram));
+					// A loop still running, or waiting out its five minutes, sees "Stop" again
+					// and goes on, so no second loop is started beside it.
+					if(passThread != null && passThread.IsAlive)
+						return;
+					Thread t = passThread = new Thread(new ThreadStart(this.RunProgram));
 					t.Start();
 					return;
 				} // end else
 			} // end if useTimer
-			Thread r = new Thread(new ThreadStart(this.RunProgram));
+			// One pass at a time: Start does nothing while a pass is still running.
+			if(passThread != null && passThread.IsAlive)
+				return;
+			Thread r = passThread = new Thread(new ThreadStart(this.RunProgram));
 			r.Start();
 		} // end btnStart_Click
 		public void RunProgram()
@@ -513,7 +525,7 @@ namespace WME
 					else
 					{
 						AppendTextBox(DateTime.Now +": Invalid input directory - input dir 2");
-						use2ndInDir.Checked = false;
+						OnWindowThread(delegate { use2ndInDir.Checked = false; });
 					}
 				}
 				if(use3rdInDir.Checked)
@@ -541,7 +553,7 @@ namespace WME
 					else
 					{
 						AppendTextBox(DateTime.Now + ": Invalid input directory - input dir 3");
-						use3rdInDir.Checked = false;
+						OnWindowThread(delegate { use3rdInDir.Checked = false; });
 					}
 				}
 				// In the pattern "-?.wmv", the ? matches one character, so only output names
@@ -606,7 +618,7 @@ namespace WME
 					if(btnStart.Text == "Stop")
 					{
 						AppendTextBox(DateTime.Now +": Loop completed...waiting 5 minutes");
-						notifyIcon1.Text = "SE - waiting 5 minutes";
+						SetTrayText("SE - waiting 5 minutes");
 						// 300 * 1000 ms gives a five-minute wait between passes.
 						Thread.Sleep(300*1000);
 					}
@@ -621,10 +633,10 @@ namespace WME
 					if(! filesProcessed)
 						AppendTextBox(DateTime.Now +": No files processed.");
 					AppendTextBox(DateTime.Now +": Done!");
-					notifyIcon1.Text = "SageEncoder - Idle";
+					SetTrayText("SageEncoder - Idle");
 					if(endClose.Enabled && endClose.Checked)
 					{
-						this.Close();
+						OnWindowThread(this.Close);
 					}
 				}
 			}
@@ -654,7 +666,7 @@ namespace WME
 		} // end GetDirs
 		private void btnSaveSettings_Click(object sender, System.EventArgs e)
 		{
-			RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
 			{
 				String priority;
@@ -697,7 +709,7 @@ namespace WME
 		private void GetSettings(ref bool firstRun)
 		{
 			string priority2;
-			RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
 			{
 				// SetValue stores booleans as the strings "True" and "False", so each value is
@@ -731,7 +743,7 @@ namespace WME
 		} // end GetSettings
 		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string oFile, ref string odir2, ref string idir2, ref string idir3)
 		{
-			RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
 			{
 				idir = (string) regkey.GetValue("inDir", @"R:\TV");
@@ -764,7 +776,7 @@ namespace WME
 		} // end GetFileDirs
 		private void GetProgramDirs(ref string encoderPath, ref string videoredoPath)
 		{
-			RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
 			{
 				encoderPath = (string) regkey.GetValue("EncoderDir", @"C:\Program Files\Windows Media Components\Encoder\WMCmd.vbs");
@@ -777,17 +789,19 @@ namespace WME
 		}
 		private void GetXmlData(ref string showTitle, ref string Episode, string directory, string filename)
 		{
-			XmlTextReader xmlrdr = new XmlTextReader(directory+filename+".mpg.xml");
-			xmlrdr.XmlResolver = null;
-			xmlrdr.Read();
-			xmlrdr.ReadStartElement("Airing");
-			xmlrdr.ReadStartElement("Title");
-			showTitle = xmlrdr.ReadString();
-			xmlrdr.ReadEndElement();
-			xmlrdr.ReadStartElement("Episode");
-			Episode = xmlrdr.ReadString();
-			xmlrdr.ReadEndElement();
-			xmlrdr.Close();
+			using(XmlTextReader xmlrdr = new XmlTextReader(directory+filename+".mpg.xml"))
+			{
+				xmlrdr.XmlResolver = null;
+				xmlrdr.Read();
+				xmlrdr.ReadStartElement("Airing");
+				xmlrdr.ReadStartElement("Title");
+				showTitle = xmlrdr.ReadString();
+				xmlrdr.ReadEndElement();
+				xmlrdr.ReadStartElement("Episode");
+				Episode = xmlrdr.ReadString();
+				xmlrdr.ReadEndElement();
+				xmlrdr.Close();
+			}
 		}
 		public void AppendTextBox(string text)
 		{
@@ -801,6 +815,22 @@ namespace WME
 			editFiles.Text = editFiles.Text + text + System.Environment.NewLine;
 			editFiles.SelectionStart = editFiles.Text.Length;
 			editFiles.ScrollToCaret();
+		}
+		// Runs a change to the window, its controls or the tray icon on the window's thread.
+		private void OnWindowThread(MethodInvoker change)
+		{
+			if(InvokeRequired)
+				Invoke(change);
+			else
+				change();
+		}
+		// The tray icon's text holds at most 63 characters: longer text, such as a long
+		// recording name, is cut there.
+		private void SetTrayText(string text)
+		{
+			if(text.Length > 63)
+				text = text.Substring(0, 63);
+			OnWindowThread(delegate { notifyIcon1.Text = text; });
 		}
 		private void InitializeTimer()
 		{
@@ -880,7 +910,7 @@ namespace WME
 			string args;
 			bool GoodEncode = false;
 			AppendTextBox(DateTime.Now +": Encoding file...");
-			notifyIcon1.Text = "SE - Encoding " + filename;
+			SetTrayText("SE - Encoding " + filename);
 			args = "\""+encoderPath+"wmcmd.vbs\""+" -input "+"\""+inputFile+"\"" + " -output "
 				+ "\"" + outputFile + "\"" + " -loadprofile " + "\"" + encoderPath +
 				"tvshows.prx\"";
@@ -891,7 +921,7 @@ namespace WME
 				// window hidden.
 				ProcessStartInfo si = new ProcessStartInfo(Environment.SystemDirectory + @"\cscript.exe");
 				si.WindowStyle = ProcessWindowStyle.Hidden;
-				Process p = Process.Start(si);
+				Process p;
 				si.Arguments = args;
 				p = Process.Start(si);
 				if(rbtn_LowPriority.Checked)
@@ -913,6 +943,7 @@ namespace WME
 					else
 						p.Kill();
 				} // end if !p.HasExited
+				p.Close();
 				// Success means only that the output file exists. That file name is then logged so
 				// it is skipped later.
 				if(File.Exists(outputFile))
@@ -933,10 +964,10 @@ namespace WME
 		private void Trim(string args)
 		{
 			AppendTextBox(DateTime.Now+": Trimming file...");
-			notifyIcon1.Text="SE - Trimming file...";
+			SetTrayText("SE - Trimming file...");
 			ProcessStartInfo si = new ProcessStartInfo(Environment.SystemDirectory + @"\cscript.exe");
 			si.WindowStyle = ProcessWindowStyle.Hidden;
-			Process p = Process.Start(si);
+			Process p;
 			si.Arguments = args;
 			p = Process.Start(si);
 			if(rbtn_LowPriority.Checked)
@@ -958,6 +989,7 @@ namespace WME
 				else
 					p.Kill();
 			} // end if !p.HasExited
+			p.Close();
 		}
 		private void GenHtml(ref ArrayList dirs, string directory, string searchExtension, string existingExtension, string idir, string odir, string xmlDir, string date, string odir2, string encoderPath)
 		{
@@ -1028,7 +1060,7 @@ namespace WME
 					{
 						htmlFile.WriteLine(@"<param name=""FileName"" value="""+noSpaceShowName+".wmv"+@""">");
 						htmlFile.WriteLine(@"<embed type=""application/x-mplayer2"" pluginspage=""http://www.microsoft.com/Windows/MediaPlayer/"" src="""+
-							noSpaceShowName+".wmv"+@""" name="""+dirName+" - "+showName+@""" width=""480"" height=""360"" AutoStart=""true""ShowDisplayr=""true"" showControls=""true""^></embed>");
+							noSpaceShowName+".wmv"+@""" name="""+dirName+" - "+showName+@""" width=""480"" height=""360"" AutoStart=""true"" ShowDisplay=""true"" showControls=""true""></embed>");
 						htmlFile.WriteLine("</object>");
 						htmlFile.WriteLine("</body>");
 						htmlFile.WriteLine("</html>");
@@ -1232,7 +1264,7 @@ namespace WME
 				PureFileName = subdir.Remove((subdir.Length-searchExtension.Length), searchExtension.Length);
 				PureFileName = PureFileName.Remove(0, (directory.Length+1));
 				AppendTextBox(DateTime.Now+": processing "+subdir);
-				notifyIcon1.Text = "SE - processing " + PureFileName;
+				SetTrayText("SE - processing " + PureFileName);
 				logtmp = log+@"\"+"wmelog.txt";
 				if(!File.Exists(logtmp))
 				{

@@ -325,7 +325,7 @@ namespace WME
         {
             // CreateSubKey opens the key if it exists and creates it otherwise, so a first run
             // yields an empty key and every field falls back to its default.
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("Software");
+            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey("Software"))
             using (RegistryKey sk = rk.CreateSubKey("SageEncode"))
             {
                 // The default applies only when the value name is missing; a stored value that is
@@ -349,7 +349,7 @@ namespace WME
         /// </summary>
         private void btn_SaveSettings_Click(object sender, EventArgs e)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("Software");
+            using (RegistryKey rk = Registry.CurrentUser.CreateSubKey("Software"))
             using (RegistryKey sk = rk.CreateSubKey("SageEncode"))
             {
                 // Because empty text is saved as an existing value, a cleared field loads as empty
@@ -443,7 +443,7 @@ namespace WME
 
         private void btn_WME_Click(object sender, EventArgs e)
         {
-            openFileDialog1.InitialDirectory = EncoderDir.Text;
+            openFileDialog1.InitialDirectory = EncoderDir.Text.Remove(EncoderDir.Text.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             // With this filter the dialog lists only files named wmcmd.vbs.
             openFileDialog1.Filter = "WMCmd.vbs|wmcmd.vbs";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
@@ -454,7 +454,7 @@ namespace WME
 
         private void btn_VideoReDo_Click(object sender, EventArgs e)
         {
-            openFileDialog1.InitialDirectory = VideoReDoDir.Text;
+            openFileDialog1.InitialDirectory = VideoReDoDir.Text.Remove(VideoReDoDir.Text.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             // With this filter the dialog lists only files named vp.vbs.
             openFileDialog1.Filter = "Vp.vbs|vp.vbs";
             if (openFileDialog1.ShowDialog() == DialogResult.OK)

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -17,6 +20,11 @@ namespace WME.Tests
             return Ui.Get<CheckBox>(form, name);
         }
 
+        static Thread Pass(Form form)
+        {
+            return (Thread)typeof(MainForm).GetField("passThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
         [Fact]
         public void APassFilesEachShowWithItsPagesAndIndexes()
         {
@@ -27,6 +35,8 @@ namespace WME.Tests
                 folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
                 folders.Record(in2, "Beta-Finale-2", ".Vprj");
                 File.WriteAllText(Path.Combine(folders.In, "Gamma-Lost-3.Vprj"), "");
+                // Longer than the tray icon's text can hold.
+                folders.Record(folders.In, "TheLongestShowNameOnTheAir-AnEpisodeWithAVeryLongTitle-4", ".Vprj");
                 using (MainForm form = Ui.Start())
                 {
                     Option(form, "use2ndInDir").Checked = true;
@@ -44,8 +54,9 @@ namespace WME.Tests
                 Assert.Contains("<a href=\"Alpha/index.html\">Alpha - Show Listings</a>", shows);
                 Assert.Contains("<a href=\"Beta/index.html\">Beta - Show Listings</a>", shows);
                 Assert.Contains("<i>Beta - Finale</i>", shows);
-                Assert.Equal(new[] { "Alpha-Pilot-1.wmv", "Beta-Finale-2.wmv" },
-                    File.ReadAllLines(Path.Combine(folders.Log, "wmelog.txt")));
+                Assert.True(File.Exists(Path.Combine(folders.Out, "TheLongestShowNameOnTheAir", "TheLongestShowNameOnTheAir-AnEpisodeWithAVeryLongTitle-4.wmv")));
+                Assert.Equal(new[] { "Alpha-Pilot-1.wmv", "Beta-Finale-2.wmv", "TheLongestShowNameOnTheAir-AnEpisodeWithAVeryLongTitle-4.wmv" },
+                    File.ReadAllLines(Path.Combine(folders.Log, "wmelog.txt")).OrderBy(line => line));
             }
         }
 
@@ -225,12 +236,34 @@ namespace WME.Tests
             {
                 Ui.Save("autoStart", "True");
                 folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
-                using (MainForm form = Ui.Start())
+                using (MainForm form = new MainForm())
                 {
+                    // Start pressed while the pass runs starts no second pass on the same files.
+                    form.Shown += (sender, e) => Ui.Get<Button>(form, "btnStart").PerformClick();
+                    form.Show();
                     Assert.StartsWith("Running in Auto Run mode...", Ui.Shown(form));
-                    Ui.WaitFor(() => Ui.Shown(form).Contains("Done!"));
+                    Ui.WaitFor(() => Ui.Shown(form).Contains("Done!") && !Pass(form).IsAlive);
+                    Assert.Single(Regex.Matches(Ui.Shown(form), "processing"));
                 }
                 Assert.True(File.Exists(Path.Combine(folders.Out, "Alpha", "Alpha-Pilot-1.wmv")));
+            }
+        }
+
+        [Fact]
+        public void AutoRunAtIntervalsLoopsUntilStop()
+        {
+            using (Folders folders = new Folders())
+            {
+                Ui.Save("autoStart", "True", "useTimer", "True");
+                using (MainForm form = Ui.Start())
+                {
+                    Button start = Ui.Get<Button>(form, "btnStart");
+                    Assert.Equal("Stop", start.Text);
+                    Ui.WaitFor(() => Ui.Shown(form).Contains("Loop completed...waiting 5 minutes"));
+                    start.PerformClick();
+                    Pass(form).Abort();
+                    Pass(form).Join();
+                }
             }
         }
 
@@ -263,12 +296,9 @@ namespace WME.Tests
             using (MainForm form = Ui.Start())
             {
                 folders.Record(folders.In, "Alpha-Pilot-1", ".Vprj");
-                // The pass unticks the invalid 3rd input folder from its own thread: so the test
-                // learns which thread to end once the pass waits out the code's five minutes.
+                // The pass unticks the invalid 3rd input folder from its own thread.
                 Ui.Save("inDir3", Path.Combine(folders.Root, "missing"));
-                Thread pass = null;
                 Option(form, "use3rdInDir").Checked = true;
-                Option(form, "use3rdInDir").CheckedChanged += (sender, e) => pass = Thread.CurrentThread;
                 Button start = Ui.Get<Button>(form, "btnStart");
                 Option(form, "useTimer").Checked = true;
                 start.PerformClick();
@@ -278,8 +308,14 @@ namespace WME.Tests
                 start.PerformClick();
                 Assert.Equal("Start", start.Text);
                 Assert.EndsWith(": Done!", Ui.Shown(form).TrimEnd());
-                pass.Abort();
-                pass.Join();
+                Assert.False(Option(form, "use3rdInDir").Checked);
+                // Start again while that loop waits out its five minutes: it goes on, and no second one starts.
+                start.PerformClick();
+                Assert.Equal("Stop", start.Text);
+                Assert.Throws<TimeoutException>(() => Ui.WaitFor(() => Regex.Matches(Ui.Shown(form), "Loop completed").Count > 1, 3));
+                start.PerformClick();
+                Pass(form).Abort();
+                Pass(form).Join();
             }
         }
     }

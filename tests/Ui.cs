@@ -18,6 +18,12 @@ namespace WME.Tests
     {
         public const string Key = @"Software\SageEncode";
 
+        static Ui()
+        {
+            // As on Windows under a debugger: a window touched from a thread other than its own throws.
+            Control.CheckForIllegalCrossThreadCalls = true;
+        }
+
         /// <summary>Deletes the settings key, so a test starts from a key of its own making.</summary>
         public static void ResetSettings()
         {
