@@ -280,11 +280,13 @@ namespace WME.Tests
                 form.Shown += (sender, e) => Ui.Get<Button>(form, "btnStart").PerformClick();
                 System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer();
                 guard.Interval = 60000;
-                guard.Tick += (sender, e) => form.Dispose();
+                bool guarded = false;
+                guard.Tick += (sender, e) => { guarded = true; form.Dispose(); };
                 guard.Start();
                 // As Main runs it: the window's loop ends when the pass closes the window.
                 Application.Run(form);
                 guard.Dispose();
+                Assert.False(guarded);
                 Assert.True(File.Exists(Path.Combine(folders.Out, "shows_index.html")));
             }
         }
