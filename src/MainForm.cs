@@ -807,14 +807,12 @@ namespace WME
 		{
 			// A pass runs on its own thread: its lines are handed to the window's thread, the only
 			// one that may write to the box.
-			if(editFiles.InvokeRequired)
+			OnWindowThread(delegate
 			{
-				editFiles.Invoke(new MethodInvoker(delegate { AppendTextBox(text); }));
-				return;
-			}
-			editFiles.Text = editFiles.Text + text + System.Environment.NewLine;
-			editFiles.SelectionStart = editFiles.Text.Length;
-			editFiles.ScrollToCaret();
+				editFiles.Text = editFiles.Text + text + System.Environment.NewLine;
+				editFiles.SelectionStart = editFiles.Text.Length;
+				editFiles.ScrollToCaret();
+			});
 		}
 		// Runs a change to the window, its controls or the tray icon on the window's thread.
 		private void OnWindowThread(MethodInvoker change)
