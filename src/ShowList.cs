@@ -1,29 +1,53 @@
-using System;
 using System.Windows.Forms;
 
 namespace WME
 {
-    public partial class ShowList
+    public partial class ShowList : Form
     {
+        private System.ComponentModel.Container components = null;
+
         /// <summary>
-        /// Adds the text as a new line to the window's list, as MainForm.AppendTextBox does; the
-        /// list box is made on first use, since InitializeComponent adds no controls.
+        /// Window for the progress list; it gets its size and title here, and nothing else is added
+        /// at construction.
         /// </summary>
-        public void AppendTextBox(string text)
+        public ShowList()
         {
-            if (this.Controls.Count == 0)
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Writes only the auto-run notice through AppendTextBox. GetList is not called from this
+        /// constructor.
+        /// </summary>
+        private void GetList()
+        {
+            AppendTextBox("Running in Auto Run mode...");
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
             {
-                TextBox list = new TextBox();
-                list.Multiline = true;
-                list.ReadOnly = true;
-                list.ScrollBars = ScrollBars.Vertical;
-                list.Dock = DockStyle.Fill;
-                this.Controls.Add(list);
+                if (components != null)
+                {
+                    components.Dispose();
+                }
             }
-            TextBox listBox = (TextBox)this.Controls[0];
-            listBox.Text = listBox.Text + text + Environment.NewLine;
-            listBox.SelectionStart = listBox.Text.Length;
-            listBox.ScrollToCaret();
+            base.Dispose(disposing);
+        }
+
+        // NOTE: The following procedure is required by the Windows Form Designer
+        // It can be modified using the Windows Form Designer.
+        // Do not modify it using the code editor.
+        private void InitializeComponent()
+        {
+            // 
+            // ShowList
+            // 
+            this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
+            this.ClientSize = new System.Drawing.Size(632, 565);
+            this.Name = "ShowList";
+            this.Text = "ShowList";
         }
     }
 }
