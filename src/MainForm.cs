@@ -443,10 +443,10 @@ namespace WME
 			DateTime timeBegin = DateTime.Now;
 			// todayDate is a two-digit month, a two-digit day and a four-digit year run together:
 			// eight digits in all.
-			string dayBegin = System.DateTime.Now.ToString("MM");
-			string monthBegin = System.DateTime.Now.ToString("dd");
+			string monthBegin = System.DateTime.Now.ToString("MM");
+			string dayBegin = System.DateTime.Now.ToString("dd");
 			string yearBegin = System.DateTime.Now.ToString("yyyy");
-			string todayDate = dayBegin+monthBegin+yearBegin;
+			string todayDate = monthBegin+dayBegin+yearBegin;
 			string inDir = null;
 			string outDir = null;
 			string jobDir = null;
@@ -1385,10 +1385,10 @@ namespace WME
 
 		private void btn_addWmv_Click(object sender, System.EventArgs e)
 		{
-			string dayBegin = System.DateTime.Now.ToString("MM");
-			string monthBegin = System.DateTime.Now.ToString("dd");
+			string monthBegin = System.DateTime.Now.ToString("MM");
+			string dayBegin = System.DateTime.Now.ToString("dd");
 			string yearBegin = System.DateTime.Now.ToString("yyyy");
-			string todayDate = dayBegin+monthBegin+yearBegin;
+			string todayDate = monthBegin+dayBegin+yearBegin;
 			ArrayList FileNames = new ArrayList();
 			string dir;
 			string idir = null;
