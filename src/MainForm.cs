@@ -465,15 +465,15 @@ namespace WME
 					timerStopStart(false);
 				}
 				ArrayList FileNames = new ArrayList();
-				string sOutputDir  = null;
-				string directory = null;
+				string encoderPath = null;
+				string videoredoPath = null;
 				string[] filenames = null;
 				bool filesFound = false;
 				bool filesProcessed = false;
 				string existingExtension;
 				string searchExtension;
-				GetProgramDirs(ref sOutputDir, ref directory);
-				//sOutputDir string used here and in GenIndex
+				GetProgramDirs(ref encoderPath, ref videoredoPath);
+				//encoderPath string used here and in GenIndex
 				if(compressionTrigger.Checked)
 				{
 					searchExtension = ".mpg.xml";
@@ -570,16 +570,16 @@ namespace WME
 				{
 					Directory.CreateDirectory(xmlOutputDir);
 				}
-				GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir, outDir, xmlOutputDir, todayDate, outDir2, sOutputDir);
+				GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				if(use2ndInDir.Checked)
 				{
 					idirTmp = inDir2;
-					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir2, outDir, xmlOutputDir, todayDate, outDir2, sOutputDir);
+					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir2, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				}
 				if(use3rdInDir.Checked)
 				{
 					idirTmp = inDir3;
-					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir3, outDir, xmlOutputDir, todayDate, outDir2, sOutputDir);
+					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir3, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				}
 				// The same one-character rule selects episode pages, which keeps index.html itself
 				// from being listed.
@@ -590,8 +590,8 @@ namespace WME
 				// succeeded.
 				if(filesProcessed)
 				{
-					GenIndex(ref filenames, ref FileNames, outDirTmp, searchExtension, sOutputDir, inDir, existingExtension, outDir, xmlOutputDir);
-					genShowsIndex(ref filenames, ref FileNames, outDir, sOutputDir, xmlOutputDir);
+					GenIndex(ref filenames, ref FileNames, outDirTmp, searchExtension, encoderPath, inDir, existingExtension, outDir, xmlOutputDir);
+					genShowsIndex(ref filenames, ref FileNames, outDir, encoderPath, xmlOutputDir);
 					if(compressionTrigger.Checked)
 					{
 						searchExtension = ".mpg.xml";
@@ -1246,8 +1246,8 @@ namespace WME
 		{
 			string FilenamestoFind;
 			ArrayList FileNames = new ArrayList();
-			string sOutputDir = null, Desktop = null;
-			GetProgramDirs(ref sOutputDir, ref Desktop);
+			string encoderPath = null, videoredoPath = null;
+			GetProgramDirs(ref encoderPath, ref videoredoPath);
 			GetDirs(ref FileNames, directory, "*"+searchExtension, 0);
 			string PureFileName;
 			string strFilePath;
@@ -1300,13 +1300,13 @@ namespace WME
 			    {
 					AppendTextBox(Convert.ToString(exn));
 				}
-				// Trimming runs the editor script at the Desktop path with the project file and a
+				// Trimming runs the VideoReDo script at videoredoPath with the project file and a
 				// "-Trimmed.mpg" target. The trimmed file is used only if it exists afterwards;
 				// otherwise the untrimmed .mpg is encoded.
 				if(videoReDo.Checked && !flag)
 				{
 					//It's trimmin time!
-					strvrp = "//nologo \""+Desktop+"\"";
+					strvrp = "//nologo \""+videoredoPath+"\"";
 					strvrp = strvrp + " " + "\"" + idir +@"\" + PureFileName +".VPrj" + "\"";
 					strvrp = strvrp + " " + "\""+ idir +@"\"+PureFileName+"-Trimmed.mpg" +"\"";
 					// An existing trimmed file is reused, not trimmed again.
@@ -1334,7 +1334,7 @@ namespace WME
 				// filesProcessed holds only the result of the last encode attempt.
 				if(File.Exists(idir+@"\"+PureFileName+existingExtension) && !flag)
 				{
-					filesProcessed = EncodeWmv(strFilePath, strWMVOFilePath, sOutputDir,logtmp, PureFileName);
+					filesProcessed = EncodeWmv(strFilePath, strWMVOFilePath, encoderPath,logtmp, PureFileName);
 				}
 				else
 				{
@@ -1397,14 +1397,14 @@ namespace WME
 			string log = null;
 			string outputExtension = null;
 			string odir2 = null;
-			string desktop = null;
+			string encoderPath = null;
 			string trash = null;
 			string xmlDir;
 			string searchExtension;
 			string existingExtension;
 			string outDir;
 			string[] trash2 = null;
-			GetProgramDirs(ref desktop, ref trash);
+			GetProgramDirs(ref encoderPath, ref trash);
 			if(this.folderBrowserDialog1.ShowDialog() == DialogResult.OK)
 			{
 				dir = folderBrowserDialog1.SelectedPath;
@@ -1422,12 +1422,12 @@ namespace WME
 				}
 				// The chosen folder serves as both search root and source, so its matching files
 				// are moved into the output tree.
-				GenHtml(ref FileNames, dir, searchExtension, existingExtension, dir, odir, xmlDir, todayDate, odir2, desktop);
+				GenHtml(ref FileNames, dir, searchExtension, existingExtension, dir, odir, xmlDir, todayDate, odir2, encoderPath);
 				searchExtension = "-?.html";
 				existingExtension = ".html";
 				outDir = odir + Path.DirectorySeparatorChar;
-				GenIndex(ref trash2, ref FileNames, outDir, searchExtension, desktop, dir, existingExtension, odir, xmlDir);
-				genShowsIndex(ref trash2, ref FileNames, odir, desktop, xmlDir);
+				GenIndex(ref trash2, ref FileNames, outDir, searchExtension, encoderPath, dir, existingExtension, odir, xmlDir);
+				genShowsIndex(ref trash2, ref FileNames, odir, encoderPath, xmlDir);
 				AppendTextBox("Done adding wmv files found in " + dir);
 			}
 		}
