@@ -467,7 +467,7 @@ namespace WME
 				ArrayList FileNames = new ArrayList();
 				string encoderPath = null;
 				string videoredoPath = null;
-				string[] filenames = null;
+				string[] htmlDirs = null;
 				bool filesFound = false;
 				bool filesProcessed = false;
 				string existingExtension;
@@ -590,8 +590,8 @@ namespace WME
 				// succeeded.
 				if(filesProcessed)
 				{
-					GenIndex(ref filenames, ref FileNames, outDirTmp, searchExtension, encoderPath, inDir, existingExtension, outDir, xmlOutputDir);
-					genShowsIndex(ref filenames, ref FileNames, outDir, encoderPath, xmlOutputDir);
+					GenIndex(ref htmlDirs, ref FileNames, outDirTmp, searchExtension, encoderPath, inDir, existingExtension, outDir, xmlOutputDir);
+					genShowsIndex(ref htmlDirs, ref FileNames, outDir, encoderPath, xmlOutputDir);
 					if(compressionTrigger.Checked)
 					{
 						searchExtension = ".mpg.xml";
@@ -1403,7 +1403,7 @@ namespace WME
 			string searchExtension;
 			string existingExtension;
 			string outDir;
-			string[] trash2 = null;
+			string[] htmlDirs = null;
 			GetProgramDirs(ref encoderPath, ref trash);
 			if(this.folderBrowserDialog1.ShowDialog() == DialogResult.OK)
 			{
@@ -1426,8 +1426,8 @@ namespace WME
 				searchExtension = "-?.html";
 				existingExtension = ".html";
 				outDir = odir + Path.DirectorySeparatorChar;
-				GenIndex(ref trash2, ref FileNames, outDir, searchExtension, encoderPath, dir, existingExtension, odir, xmlDir);
-				genShowsIndex(ref trash2, ref FileNames, odir, encoderPath, xmlDir);
+				GenIndex(ref htmlDirs, ref FileNames, outDir, searchExtension, encoderPath, dir, existingExtension, odir, xmlDir);
+				genShowsIndex(ref htmlDirs, ref FileNames, odir, encoderPath, xmlDir);
 				AppendTextBox("Done adding wmv files found in " + dir);
 			}
 		}
