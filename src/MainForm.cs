@@ -994,7 +994,7 @@ namespace WME
 			string pureFileName;
 			GetDirs(ref dirs, directory, @"*"+searchExtension, 0);
 			string dirName = null;
-			string showName = null;
+			string episodeName = null;
 			foreach(string dir in dirs)
 			{
 				// pureFileName keeps its leading backslash because only directory.Length is
@@ -1007,7 +1007,7 @@ namespace WME
 				if(File.Exists(directory+pureFileName+".mpg.xml"))
 				{
 					File.Copy(directory+pureFileName+".mpg.xml", xmlDir+pureFileName+".mpg.xml", true);
-					GetXmlData(ref dirName, ref showName, xmlDir, pureFileName);
+					GetXmlData(ref dirName, ref episodeName, xmlDir, pureFileName);
 				} // end if File.Exists
 				else
 				{
@@ -1016,7 +1016,7 @@ namespace WME
 					// and Remove then throws.
 					dirName = pureFileName.Remove(0,1);
 					dirName = dirName.Remove(dirName.IndexOf(@"-"), dirName.Length-dirName.IndexOf(@"-"));
-					showName = null;
+					episodeName = null;
 				} // end else
 				string noSpaceShowName;
 				string idirtmp;
@@ -1058,7 +1058,7 @@ namespace WME
 					{
 						htmlFile.WriteLine(@"<param name=""FileName"" value="""+noSpaceShowName+".wmv"+@""">");
 						htmlFile.WriteLine(@"<embed type=""application/x-mplayer2"" pluginspage=""http://www.microsoft.com/Windows/MediaPlayer/"" src="""+
-							noSpaceShowName+".wmv"+@""" name="""+dirName+" - "+showName+@""" width=""480"" height=""360"" AutoStart=""true"" ShowDisplay=""true"" showControls=""true""></embed>");
+							noSpaceShowName+".wmv"+@""" name="""+dirName+" - "+episodeName+@""" width=""480"" height=""360"" AutoStart=""true"" ShowDisplay=""true"" showControls=""true""></embed>");
 						htmlFile.WriteLine("</object>");
 						htmlFile.WriteLine("</body>");
 						htmlFile.WriteLine("</html>");
@@ -1088,7 +1088,7 @@ namespace WME
 			string idirtmp;
 			htmlDirs = Directory.GetDirectories(directory);
 			string dirName = null;
-			string showName = null;
+			string episodeName = null;
 			AppendTextBox(DateTime.Now+": Building index.html files...");
 			foreach(string dir in htmlDirs)
 			{
@@ -1109,7 +1109,7 @@ namespace WME
 						idirtmp = subdir.Remove(subdir.LastIndexOf(Path.DirectorySeparatorChar),(subdir.Length-subdir.LastIndexOf(Path.DirectorySeparatorChar)));
 						if(File.Exists(xmlDir+fileName+".mpg.xml"))
 						{
-							GetXmlData(ref dirName, ref showName, xmlDir, fileName);
+							GetXmlData(ref dirName, ref episodeName, xmlDir, fileName);
 						}
 						else
 						{
@@ -1119,13 +1119,13 @@ namespace WME
 							// throws.
 							dirName = fileName.Remove(0,1);
 							dirName = dirName.Remove(dirName.IndexOf(@"-"), dirName.Length-dirName.IndexOf(@"-"));
-							showName = fileName.Remove(0, 1);
-							showName = showName.Remove(0, showName.IndexOf(@"-")+1);
-							showName = showName.Remove(showName.IndexOf(@"-"), showName.Length-showName.IndexOf(@"-"));
+							episodeName = fileName.Remove(0, 1);
+							episodeName = episodeName.Remove(0, episodeName.IndexOf(@"-")+1);
+							episodeName = episodeName.Remove(episodeName.IndexOf(@"-"), episodeName.Length-episodeName.IndexOf(@"-"));
 						}
 						using(StreamWriter indexfile = File.AppendText(idirtmp+"\\"+"index.html"))
 						{
-							indexfile.WriteLine("<a href=\""+fileName.Remove(0,1)+".html\">"+dirName+" - "+showName+"</a><br>");
+							indexfile.WriteLine("<a href=\""+fileName.Remove(0,1)+".html\">"+dirName+" - "+episodeName+"</a><br>");
 						} // end using StreamWriter
 					} // end foreach subdir in dirs
 					// Closing tags are appended only after all entries, since the template holds
@@ -1155,7 +1155,7 @@ namespace WME
 			string searchExtension;
 			string existingExtension;
 			string dirtmp;
-			string showName = null;
+			string episodeName = null;
 			string dirName = null;
 			// The shows index is rebuilt from the template on each run, not merged with the old
 			// one.
@@ -1188,17 +1188,17 @@ namespace WME
 							{
 								if(File.Exists(xmlDir+fileName+".mpg.xml"))
 								{
-									GetXmlData(ref dirName, ref showName, xmlDir, fileName);
-									indexfile.WriteLine("<i>"+dirName+" - "+showName+"</i><br>");
+									GetXmlData(ref dirName, ref episodeName, xmlDir, fileName);
+									indexfile.WriteLine("<i>"+dirName+" - "+episodeName+"</i><br>");
 								} // end if File.Exists
 								else
 								{
 									dirName = fileName.Remove(0,1);
 									dirName = dirName.Remove(dirName.IndexOf(@"-"), dirName.Length-dirName.IndexOf(@"-"));
-									showName = fileName.Remove(0, 1);
-									showName = showName.Remove(0, showName.IndexOf(@"-")+1);
-									showName = showName.Remove(showName.IndexOf(@"-"), showName.Length-showName.IndexOf(@"-"));
-									indexfile.WriteLine("<i>"+dirName+" - "+showName+"</i><br>");
+									episodeName = fileName.Remove(0, 1);
+									episodeName = episodeName.Remove(0, episodeName.IndexOf(@"-")+1);
+									episodeName = episodeName.Remove(episodeName.IndexOf(@"-"), episodeName.Length-episodeName.IndexOf(@"-"));
+									indexfile.WriteLine("<i>"+dirName+" - "+episodeName+"</i><br>");
 								} // end else
 							} // end if !dirtmp endsWith
 						}
