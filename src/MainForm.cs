@@ -468,7 +468,7 @@ namespace WME
 				string encoderPath = null;
 				string videoredoPath = null;
 				string[] htmlDirs = null;
-				bool filesFound = false;
+				bool alreadyProcessed = false;
 				bool filesProcessed = false;
 				string existingExtension;
 				string searchExtension;
@@ -493,12 +493,12 @@ namespace WME
 				{
 					inDirTmp = inDir;
 				}
-				processFiles(searchExtension, logDir, ref filesFound, inDir, existingExtension, ref filesProcessed, inDirTmp);
+				processFiles(searchExtension, logDir, ref alreadyProcessed, inDir, existingExtension, ref filesProcessed, inDirTmp);
 				if(useWeb.Checked && useWeb.Enabled)
 				{
 					searchExtension = ".mpg.wse";
 					inDirTmp = inDir;
-					processFiles(searchExtension, logDir, ref filesFound, inDir, existingExtension, ref filesProcessed, inDirTmp);
+					processFiles(searchExtension, logDir, ref alreadyProcessed, inDir, existingExtension, ref filesProcessed, inDirTmp);
 				}
 				if(use2ndInDir.Checked)
 				{
@@ -514,12 +514,12 @@ namespace WME
 							inDirTmp = inDir2;
 							searchExtension = ".Vprj";
 						}
-						processFiles(searchExtension, logDir, ref filesFound, inDir2, existingExtension, ref filesProcessed, inDirTmp);
+						processFiles(searchExtension, logDir, ref alreadyProcessed, inDir2, existingExtension, ref filesProcessed, inDirTmp);
 						if(useWeb.Checked && useWeb.Enabled)
 						{
 							searchExtension = ".mpg.wse";
 							inDirTmp = inDir2;
-							processFiles(searchExtension, logDir, ref filesFound, inDir2, existingExtension, ref filesProcessed, inDirTmp);
+							processFiles(searchExtension, logDir, ref alreadyProcessed, inDir2, existingExtension, ref filesProcessed, inDirTmp);
 						}
 					}
 					else
@@ -542,12 +542,12 @@ namespace WME
 							inDirTmp = inDir3;
 							searchExtension = ".Vprj";
 						}
-						processFiles(searchExtension, logDir, ref filesFound, inDir3, existingExtension, ref filesProcessed, inDirTmp);
+						processFiles(searchExtension, logDir, ref alreadyProcessed, inDir3, existingExtension, ref filesProcessed, inDirTmp);
 						if(useWeb.Checked && useWeb.Enabled)
 						{
 							searchExtension = ".mpg.wse";
 							inDirTmp = inDir3;
-							processFiles(searchExtension, logDir, ref filesFound, inDir3, existingExtension, ref filesProcessed, inDirTmp);
+							processFiles(searchExtension, logDir, ref alreadyProcessed, inDir3, existingExtension, ref filesProcessed, inDirTmp);
 						}
 					}
 					else
@@ -1242,7 +1242,7 @@ namespace WME
 			} // end if rbtn_NormPriority
 		}
 
-		public void processFiles(string searchExtension, string log, ref bool flag, string idir, string existingExtension, ref bool filesProcessed, string directory)
+		public void processFiles(string searchExtension, string log, ref bool alreadyProcessed, string idir, string existingExtension, ref bool filesProcessed, string directory)
 		{
 			string FilenamestoFind;
 			ArrayList FileNames = new ArrayList();
@@ -1274,16 +1274,16 @@ namespace WME
 				{
 					using (StreamReader sr = new StreamReader(logtmp))
 					{
-						// flag comes in by reference and is shared by every call in a run. Once a
-						// match sets it, the scan stops, and it is cleared again only at the "File
-						// Doesn't Exist!" branch.
-						while((FilenamestoFind = sr.ReadLine()) != null && !flag)
+						// alreadyProcessed comes in by reference and is shared by every call in a
+						// run. Once a match sets it, the scan stops, and it is cleared again only at
+						// the "File Doesn't Exist!" branch.
+						while((FilenamestoFind = sr.ReadLine()) != null && !alreadyProcessed)
 						{
 							// Log lines are written by EncodeWmv as name plus ".wmv", so a
 							// recording counts as done only if its name matches a line exactly.
 							if(FilenamestoFind == PureFileName+".wmv")
 							{
-								flag = true;
+								alreadyProcessed = true;
 								AppendTextBox(DateTime.Now+": file all ready processed.");
 								if(useWeb.Checked || compressionTrigger.Checked)
 								{
@@ -1303,7 +1303,7 @@ namespace WME
 				// Trimming runs the VideoReDo script at videoredoPath with the project file and a
 				// "-Trimmed.mpg" target. The trimmed file is used only if it exists afterwards;
 				// otherwise the untrimmed .mpg is encoded.
-				if(videoReDo.Checked && !flag)
+				if(videoReDo.Checked && !alreadyProcessed)
 				{
 					//It's trimmin time!
 					strvrp = "//nologo \""+videoredoPath+"\"";
@@ -1332,13 +1332,13 @@ namespace WME
 				string strWMVOFilePath = idir+@"\"+PureFileName+".wmv";
 				// Encoding needs the source recording next to the trigger file and no log match.
 				// filesProcessed holds only the result of the last encode attempt.
-				if(File.Exists(idir+@"\"+PureFileName+existingExtension) && !flag)
+				if(File.Exists(idir+@"\"+PureFileName+existingExtension) && !alreadyProcessed)
 				{
 					filesProcessed = EncodeWmv(strFilePath, strWMVOFilePath, encoderPath,logtmp, PureFileName);
 				}
 				else
 				{
-					flag = false;
+					alreadyProcessed = false;
 					AppendTextBox("File Doesn't Exist!");
 				}
 			} // end foreach filename in FileNames
