@@ -427,16 +427,16 @@ namespace WME
 					// and goes on, so no second loop is started beside it.
 					if(passThread != null && passThread.IsAlive)
 						return;
-					Thread t = passThread = new Thread(new ThreadStart(this.RunProgram));
-					t.Start();
+					passThread = new Thread(new ThreadStart(this.RunProgram));
+					passThread.Start();
 					return;
 				} // end else
 			} // end if useTimer
 			// One pass at a time: Start does nothing while a pass is still running.
 			if(passThread != null && passThread.IsAlive)
 				return;
-			Thread r = passThread = new Thread(new ThreadStart(this.RunProgram));
-			r.Start();
+			passThread = new Thread(new ThreadStart(this.RunProgram));
+			passThread.Start();
 		} // end btnStart_Click
 		public void RunProgram()
 		{
@@ -561,8 +561,6 @@ namespace WME
 				searchExtension = "-?."+outputExtension;
 				existingExtension = "."+outputExtension;
 				//inDir is outputDir of wmv files
-				string idirTmp;
-				idirTmp = inDir;
 				// The XML copies are kept under the output folder so later index builds can read
 				// metadata after the recordings have moved.
 				string xmlOutputDir = outDir + "\\xmlfiles";
@@ -570,16 +568,14 @@ namespace WME
 				{
 					Directory.CreateDirectory(xmlOutputDir);
 				}
-				GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
+				GenHtml(ref FileNames, inDir, searchExtension, existingExtension, inDir, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				if(use2ndInDir.Checked)
 				{
-					idirTmp = inDir2;
-					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir2, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
+					GenHtml(ref FileNames, inDir2, searchExtension, existingExtension, inDir2, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				}
 				if(use3rdInDir.Checked)
 				{
-					idirTmp = inDir3;
-					GenHtml(ref FileNames, idirTmp, searchExtension, existingExtension, inDir3, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
+					GenHtml(ref FileNames, inDir3, searchExtension, existingExtension, inDir3, outDir, xmlOutputDir, todayDate, outDir2, encoderPath);
 				}
 				// The same one-character rule selects episode pages, which keeps index.html itself
 				// from being listed.
@@ -919,9 +915,8 @@ namespace WME
 				// window hidden.
 				ProcessStartInfo si = new ProcessStartInfo(Environment.SystemDirectory + @"\cscript.exe");
 				si.WindowStyle = ProcessWindowStyle.Hidden;
-				Process p;
 				si.Arguments = args;
-				p = Process.Start(si);
+				Process p = Process.Start(si);
 				if(rbtn_LowPriority.Checked)
 				{
 					p.PriorityClass = ProcessPriorityClass.BelowNormal;
@@ -965,9 +960,8 @@ namespace WME
 			SetTrayText("SE - Trimming file...");
 			ProcessStartInfo si = new ProcessStartInfo(Environment.SystemDirectory + @"\cscript.exe");
 			si.WindowStyle = ProcessWindowStyle.Hidden;
-			Process p;
 			si.Arguments = args;
-			p = Process.Start(si);
+			Process p = Process.Start(si);
 			if(rbtn_LowPriority.Checked)
 			{
 				p.PriorityClass = ProcessPriorityClass.BelowNormal;
@@ -1166,10 +1160,9 @@ namespace WME
 			AppendTextBox(DateTime.Now+": Now creating new shows_index.html file...");
 			foreach(string dir in htmlDirs)
 			{
-				dirtmp = dir;
 				// Removing odir and one separator leaves the folder name used as the link text.
 				// With odir "L:", "L:\Show" gives "Show".
-				dirtmp = dirtmp.Remove(0, odir.Length+1);
+				dirtmp = dir.Remove(0, odir.Length+1);
 				// Folders ending in "_vti_cnf" are skipped, as are folders with no index.html.
 				if(File.Exists(dir + "\\" + "index.html") && !dirtmp.EndsWith("_vti_cnf"))
 				{
