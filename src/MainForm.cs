@@ -704,7 +704,7 @@ namespace WME
 		}
 		private void GetSettings(ref bool firstRun)
 		{
-			string priority2;
+			string priority;
 			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
 			{
@@ -719,12 +719,12 @@ namespace WME
 				firstRun = Convert.ToBoolean((string)regkey.GetValue("firstRun", "True"));
 				// An unknown priority string matches no case and leaves the designer default,
 				// Normal.
-				priority2 = (string)regkey.GetValue("priority", "Normal");
+				priority = (string)regkey.GetValue("priority", "Normal");
 				endClose.Checked = Convert.ToBoolean((string)regkey.GetValue("endClose", "False"));
 				endClose.Enabled = Convert.ToBoolean((string)regkey.GetValue("endCloseEnable", "False"));
 				useWeb.Checked = Convert.ToBoolean((string)regkey.GetValue("useWeb", "False"));
 			}
-			switch(priority2)
+			switch(priority)
 			{
 				case "Low":
 					rbtn_LowPriority.Checked = true;
