@@ -638,7 +638,7 @@ namespace WME
 			}
 			while(useTimer.Checked && btnStart.Text == "Stop");
 		}
-		private void GetDirs(ref ArrayList dirs, string sourceDir, string searchPattern, int recursionLevel)
+		private void GetFiles(ref ArrayList files, string sourceDir, string searchPattern, int recursionLevel)
 		{
 			string[] getDirs;
 			// Recursion stops below 30 folder levels.
@@ -647,7 +647,7 @@ namespace WME
 			getDirs = Directory.GetFiles(sourceDir, searchPattern);
 			foreach(string dir in getDirs)
 			{
-				dirs.Add(dir);
+				files.Add(dir);
 			}
 			getDirs = Directory.GetDirectories(sourceDir);
 			foreach(string dir in getDirs)
@@ -656,10 +656,10 @@ namespace WME
 				// parent folder from looping.
 				if((FileAttributes.ReparsePoint & File.GetAttributes(dir)) != FileAttributes.ReparsePoint)
 				{
-					GetDirs(ref dirs, dir, searchPattern, recursionLevel+1);
+					GetFiles(ref files, dir, searchPattern, recursionLevel+1);
 				}
 			}
-		} // end GetDirs
+		} // end GetFiles
 		private void btnSaveSettings_Click(object sender, System.EventArgs e)
 		{
 			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
@@ -986,7 +986,7 @@ namespace WME
 		private void GenHtml(ref ArrayList dirs, string directory, string searchExtension, string existingExtension, string idir, string odir, string xmlDir, string date, string odir2, string encoderPath)
 		{
 			string pureFileName;
-			GetDirs(ref dirs, directory, @"*"+searchExtension, 0);
+			GetFiles(ref dirs, directory, @"*"+searchExtension, 0);
 			string dirName = null;
 			string episodeName = null;
 			foreach(string dir in dirs)
@@ -1067,7 +1067,7 @@ namespace WME
 		/// Creates show listing index.html files
 		/// </summary>
 		/// <param name="htmlDirs">string array to pass GetDirectories into</param>
-		/// <param name="dirs">arraylist to pass GetDirs into</param>
+		/// <param name="dirs">arraylist to pass GetFiles into</param>
 		/// <param name="directory">outDir directory to get directories from</param>
 		/// <param name="searchExtension">search pattern for matching filenames of html files</param>
 		/// <param name="encoderPath">path for copying index template downto outDir directories</param>
@@ -1090,7 +1090,7 @@ namespace WME
 				// down a fresh template before entries are appended.
 				if(File.Exists(dir+"\\"+"index.html"))
 					File.Delete(dir+"\\"+"index.html");
-				GetDirs(ref dirs, dir, "*"+searchExtension, 0);
+				GetFiles(ref dirs, dir, "*"+searchExtension, 0);
 				if(dirs.Count != 0)
 				{
 					File.Copy(encoderPath+"TVIndexS.txt", dir+"\\"+"index.html");
@@ -1138,7 +1138,7 @@ namespace WME
 		/// to show/episode index files
 		/// </summary>
 		/// <param name="htmlDirs">string array to pass GetDirectories into</param>
-		/// <param name="dirs">arraylist to pass GetDirs into</param>
+		/// <param name="dirs">arraylist to pass GetFiles into</param>
 		/// <param name="odir">Output directory</param>
 		/// <param name="encoderPath">path for copying index template downto outDir directories</param>
 		/// <param name="xmlDir">xml file directory</param>
@@ -1169,7 +1169,7 @@ namespace WME
 					using(StreamWriter indexfile = File.AppendText(odir+"\\"+"shows_index.html"))
 					{
 						indexfile.WriteLine("<a href=\""+dirtmp+"/index.html\">"+dirtmp+" - Show Listings</a><br>");
-						GetDirs(ref dirs, dir, "*"+searchExtension, 0);
+						GetFiles(ref dirs, dir, "*"+searchExtension, 0);
 						foreach(string subdir in dirs)
 						{
 							pureFileName = subdir.Remove((subdir.Length-existingExtension.Length), existingExtension.Length);
@@ -1241,7 +1241,7 @@ namespace WME
 			ArrayList FileNames = new ArrayList();
 			string encoderPath = null, videoredoPath = null;
 			GetProgramDirs(ref encoderPath, ref videoredoPath);
-			GetDirs(ref FileNames, directory, "*"+searchExtension, 0);
+			GetFiles(ref FileNames, directory, "*"+searchExtension, 0);
 			string PureFileName;
 			string strFilePath;
 			string strvrp;
@@ -1341,9 +1341,9 @@ namespace WME
 		{
 			ArrayList filesInDir = new ArrayList();
 			ArrayList filesInOut = new ArrayList();
-			GetDirs(ref filesInDir, inDir, "*"+searchExtension, 0);
+			GetFiles(ref filesInDir, inDir, "*"+searchExtension, 0);
 			if(filesInDir.Count != 0)	//we only need to do all this if there were files to delete
-				GetDirs(ref filesInOut, odir, @"*."+oFile, 0);
+				GetFiles(ref filesInOut, odir, @"*."+oFile, 0);
 			string filePath;
 			bool alreadyExists;
 			int pos;
