@@ -737,7 +737,7 @@ namespace WME
 					break;
 			} // end switch
 		} // end GetSettings
-		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string oFile, ref string odir2, ref string idir2, ref string idir3)
+		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string outputExtension, ref string odir2, ref string idir2, ref string idir3)
 		{
 			using(RegistryKey hkeyHKCU = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regkey = hkeyHKCU.CreateSubKey("SageEncode"))
@@ -749,7 +749,7 @@ namespace WME
 				odir2 = (string) regkey.GetValue("outDir2", "");
 				log = (string) regkey.GetValue("logDir", "L:");
 				cdir = (string) regkey.GetValue("jobDir", @"R:\TV\jobs");
-				oFile = (string) regkey.GetValue("outExt", "wmv");
+				outputExtension = (string) regkey.GetValue("outExt", "wmv");
 			}
 			// Trailing backslashes are removed because every caller appends its own separator.
 			// Empty values are kept as they are.
@@ -767,8 +767,8 @@ namespace WME
 				log = log.Remove(log.Length-1,1);
 			if(cdir.EndsWith(@"\"))
 				cdir = cdir.Remove(cdir.Length-1,1);
-			if(oFile.EndsWith(@"\"))
-				oFile = oFile.Remove(oFile.Length-1,1);
+			if(outputExtension.EndsWith(@"\"))
+				outputExtension = outputExtension.Remove(outputExtension.Length-1,1);
 		} // end GetFileDirs
 		private void GetProgramDirs(ref string encoderPath, ref string videoredoPath)
 		{
@@ -1337,13 +1337,13 @@ namespace WME
 			} // end foreach filename in FileNames
 			FileNames.Clear();
 		}
-		private void fileCleanup(string searchExtension, string inDir, string odir, string oFile)
+		private void fileCleanup(string searchExtension, string inDir, string odir, string outputExtension)
 		{
 			ArrayList filesInDir = new ArrayList();
 			ArrayList filesInOut = new ArrayList();
 			GetFiles(ref filesInDir, inDir, "*"+searchExtension, 0);
 			if(filesInDir.Count != 0)	//we only need to do all this if there were files to delete
-				GetFiles(ref filesInOut, odir, @"*."+oFile, 0);
+				GetFiles(ref filesInOut, odir, @"*."+outputExtension, 0);
 			string filePath;
 			bool alreadyExists;
 			int pos;
@@ -1360,7 +1360,7 @@ namespace WME
 					// removed. It is compared case-insensitively over filePath's length, so an
 					// output name that starts with filePath counts as a match.
 					pos = String.Compare(filePath,0,
-						file.Remove(file.Length-(oFile.Length+1), oFile.Length+1), file.LastIndexOf(Path.DirectorySeparatorChar)+1, filePath.Length, true);
+						file.Remove(file.Length-(outputExtension.Length+1), outputExtension.Length+1), file.LastIndexOf(Path.DirectorySeparatorChar)+1, filePath.Length, true);
 					if(pos == 0)
 						alreadyExists = true;
 				}
