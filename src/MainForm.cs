@@ -1237,7 +1237,7 @@ namespace WME
 
 		public void processFiles(string searchExtension, string log, ref bool alreadyProcessed, string idir, string existingExtension, ref bool filesProcessed, string directory)
 		{
-			string FilenamestoFind;
+			string loggedName;
 			ArrayList FileNames = new ArrayList();
 			string encoderPath = null, videoredoPath = null;
 			GetProgramDirs(ref encoderPath, ref videoredoPath);
@@ -1270,11 +1270,11 @@ namespace WME
 						// alreadyProcessed comes in by reference and is shared by every call in a
 						// run. Once a match sets it, the scan stops, and it is cleared again only at
 						// the "File Doesn't Exist!" branch.
-						while((FilenamestoFind = sr.ReadLine()) != null && !alreadyProcessed)
+						while((loggedName = sr.ReadLine()) != null && !alreadyProcessed)
 						{
 							// Log lines are written by EncodeWmv as name plus ".wmv", so a
 							// recording counts as done only if its name matches a line exactly.
-							if(FilenamestoFind == PureFileName+".wmv")
+							if(loggedName == PureFileName+".wmv")
 							{
 								alreadyProcessed = true;
 								AppendTextBox(DateTime.Now+": file all ready processed.");
