@@ -47,7 +47,8 @@ namespace WME
 		private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1;
 		private System.Windows.Forms.CheckBox use2ndInDir;
 		private System.Windows.Forms.CheckBox use3rdInDir;
-		// The thread of the pass that Start or Auto Run started last.
+		// The thread of the pass that Start or Auto Run started last. It is a background thread,
+		// so closing the window ends the program even while a pass runs or waits.
 		private Thread passThread;
 
 		public MainForm()
@@ -78,7 +79,7 @@ namespace WME
 				// In interval mode the pass loops until Stop, as when Start is pressed.
 				if(useTimer.Checked)
 					btnStart.Text = "Stop";
-				Thread r = passThread = new Thread(new ThreadStart(this.RunProgram));
+				Thread r = passThread = new Thread(new ThreadStart(this.RunProgram)) { IsBackground = true };
 				// The pass starts once the window is shown, so that its writes to the text box do
 				// not race the making of the window.
 				this.Shown += delegate { r.Start(); };
@@ -427,7 +428,7 @@ namespace WME
 					// and goes on, so no second loop is started beside it.
 					if(passThread != null && passThread.IsAlive)
 						return;
-					passThread = new Thread(new ThreadStart(this.RunProgram));
+					passThread = new Thread(new ThreadStart(this.RunProgram)) { IsBackground = true };
 					passThread.Start();
 					return;
 				} // end else
@@ -435,7 +436,7 @@ namespace WME
 			// One pass at a time: Start does nothing while a pass is still running.
 			if(passThread != null && passThread.IsAlive)
 				return;
-			passThread = new Thread(new ThreadStart(this.RunProgram));
+			passThread = new Thread(new ThreadStart(this.RunProgram)) { IsBackground = true };
 			passThread.Start();
 		} // end btnStart_Click
 		public void RunProgram()
